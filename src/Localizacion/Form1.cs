@@ -440,7 +440,7 @@ namespace Localizacion
 
         private async void btnActualizar_Click(object sender, EventArgs e)
         {
-            string zipUrl = "https://actualiza.example/tester/BKP/Localizacion.zip";
+            string zipUrl = System.Configuration.ConfigurationManager.AppSettings["UpdateZipUrl"];
             string tempDir = Path.Combine(Path.GetTempPath(), "Localizacion_update");
             string zipPath = Path.Combine(tempDir, "Localizacion.zip");
             try
