@@ -41,7 +41,7 @@ export MONO_CONFIG=$out/mono.config
 # powershell.exe: PowerShell 7, NuGet's global tool.
 [ -x "$out/pwsh/pwsh" ] || dotnet tool install --tool-path "$out/pwsh" PowerShell --version 7.6.10
 ln -sf "$out/pwsh/pwsh" "$out/path/powershell.exe"
-export PATH=$out/path:$PATH MONO_IOMAP=all
+export PATH=$out/path:$PATH
 
 case "$1" in
 start)
