@@ -1,6 +1,9 @@
--- Demo rows for trying the program by hand (stubs/setup.sh start loads them into an empty
--- database): companies E1 and E2, a route today with points outside 08:00-18:00, marks of two
--- types (one with a small JPEG photo behind two junk bytes), sign-in history and one APP_CONFIG row.
+-- Demo rows for trying the program by hand, loaded by stubs/setup.sh start in place of whatever
+-- the tables hold when company E1 has no PERSONAL row: companies E1 and E2, a route today with
+-- points outside 08:00-18:00, marks of two types (one with a small JPEG photo behind two junk
+-- bytes), sign-in history and one APP_CONFIG row.
+TRUNCATE dbo.USUARIO, PERSONAL, UBICACION, HORABIO, BIOAPPHIST, APP_CONFIG RESTART IDENTITY;
+
 INSERT INTO dbo.USUARIO (UsrId, UsrNom) VALUES (1, 'Ana Gómez'), (2, 'Bruno Díaz'), (3, 'Carla Ruiz');
 
 INSERT INTO PERSONAL (PersId, PersEmp, PersNom) VALUES

@@ -1,6 +1,6 @@
 #!/bin/bash
 # Sets up this machine's stand-ins for what Localizacion needs and Debian lacks, then, as asked:
-#   stubs/setup.sh start <empresa> <origen>   loads the demo rows into an empty database, builds,
+#   stubs/setup.sh start <empresa> <origen>   loads the demo rows unless company E1 has some, builds,
 #                                             and starts Localizacion.exe under Mono (and Xvfb
 #                                             when no DISPLAY is set)
 #   stubs/setup.sh test                       builds and runs the tests under Mono and Xvfb
@@ -46,7 +46,7 @@ export PATH=$out/path:$PATH
 case "$1" in
 start)
     shift
-    [ "$(db -c 'SELECT count(*) FROM PERSONAL')" != 0 ] || db -f "$root/stubs/demo.sql"
+    [ "$(db -c "SELECT count(*) FROM PERSONAL WHERE PersEmp = 'E1'")" != 0 ] || db -f "$root/stubs/demo.sql"
     dotnet build -v q -nologo "$root/src/Localizzacion"
     exe=$root/src/Localizzacion/bin/Debug/net48/Localizacion.exe
     if [ -n "$DISPLAY" ]; then exec mono "$exe" "$@"; fi

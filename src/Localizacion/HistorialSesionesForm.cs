@@ -89,7 +89,7 @@ namespace Localizacion
             gridHistorial.AllowUserToAddRows = false;
             gridHistorial.AllowUserToDeleteRows = false;
             gridHistorial.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            gridHistorial.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
+            gridHistorial.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             gridHistorial.Location = new Point(12, 44);
             gridHistorial.Name = "gridHistorial";
             gridHistorial.ReadOnly = true;

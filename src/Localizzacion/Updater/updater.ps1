@@ -45,7 +45,7 @@ try {
     $stepArgs = @('-NoProfile', '-ExecutionPolicy', 'Bypass', '-File', "`"$PSCommandPath`"",
         '-ZipFile', "`"$ZipFile`"", '-TargetDir', "`"$TargetDir`"", '-ExeFile', "`"$ExeFile`"",
         '-SourceDir', "`"$($newExe.DirectoryName)`"", '-WaitPid', $waitPidArg)
-    Start-Process -FilePath (Get-Process -Id $PID).Path -ArgumentList $stepArgs `
+    Start-Process -FilePath 'powershell.exe' -ArgumentList $stepArgs `
         -RedirectStandardOutput (Join-Path $updateDir 'update.log') -RedirectStandardError (Join-Path $updateDir 'update.err')
     exit 0
 }
