@@ -55,6 +55,6 @@ start)
 test)
     dotnet build -v q -nologo "$root/tests"
     runner=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
-    xvfb-run -a -s "-screen 0 1400x900x24" mono "$runner" "$root/tests/bin/Debug/net48/Localizacion.Tests.dll" -parallel none
+    xvfb-run -a -s "-screen 0 1400x900x24" timeout 900 mono "$runner" "$root/tests/bin/Debug/net48/Localizacion.Tests.dll" -parallel none
     ;;
 esac

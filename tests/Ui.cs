@@ -42,7 +42,7 @@ namespace Localizacion.Tests
                 catch (Exception ex) { failure = ex; }
                 finally
                 {
-                    foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Dispose();
+                    foreach (var form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList()) form.Dispose();
                     done.Set();
                 }
             });
