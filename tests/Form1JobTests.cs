@@ -120,10 +120,12 @@ namespace Localizacion.Tests
         {
             var jpeg = new MemoryStream();
             new Bitmap(8, 6).Save(jpeg, ImageFormat.Jpeg);
-            var foto = new byte[] { 0, 0x20 }.Concat(jpeg.ToArray()).ToArray();
+            var junkFirst = new byte[] { 0, 0x20 }.Concat(jpeg.ToArray()).ToArray();
+            var base64Text = System.Text.Encoding.Unicode.GetBytes("foto:" + Convert.ToBase64String(jpeg.ToArray()));
             const string insert = "INSERT INTO HORABIO (Horabiopers, HorabioEmp, Horabiodia, HorabioHora, HorabioLat, HorabioLon, HorabioApp, HoraBioOri, HoraBioFoto) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?)";
             Db.Exec(insert, 101, "T1", Db.Today, "17:30:00", "-34.2", "-58.2", "2", "mb", null);
-            Db.Exec(insert, 101, "T1", Db.Today, "08:05:00", "-34.1", "-58.1", "1", "mb", foto);
+            Db.Exec(insert, 101, "T1", Db.Today, "12:00:00", "-34.4", "-58.4", "2", "mb", base64Text);
+            Db.Exec(insert, 101, "T1", Db.Today, "08:05:00", "-34.1", "-58.1", "1", "mb", junkFirst);
             Db.Exec(insert, 101, "T1", Db.Today, "09:00:00", "-34.3", "-58.3", "1", "web", null);
             Ui.Run(() =>
             {
@@ -136,17 +138,19 @@ namespace Localizacion.Tests
                 var page = Ui.WaitPage(form, p => p.Contains("postMessage"));
                 Assert.Contains("addMarker({ lat: -34.1, lng: -58.1 }, null, '<b>Tipo 1<\\/b><br/>", page);
                 Assert.Contains("'1')\n        .addListener('click', function () { window.chrome.webview.postMessage(0); });", page);
-                Assert.Contains("'2')\n        .addListener('click', function () { window.chrome.webview.postMessage(1); });", page);
+                Assert.Contains("'2')\n        .addListener('click', function () { window.chrome.webview.postMessage(2); });", page);
                 Assert.DoesNotContain("-34.3", page);
 
-                Size? shown = null;
-                var dialogs = Ui.OnDialogs(form, d => shown = d.Controls.OfType<PictureBox>().Single().Image.Size);
+                var shown = new List<Size>();
+                var dialogs = Ui.OnDialogs(form, d => shown.Add(d.Controls.OfType<PictureBox>().Single().Image.Size));
                 Ui.WebView(form).CoreWebView2.PostWebMessageFromPage("0");
-                Ui.Pump(() => shown != null);
-                Assert.Equal("Foto Biomarker", dialogs.Single());
-                Assert.Equal(new Size(8, 6), shown);
+                Ui.Pump(() => shown.Count == 1);
+                Ui.WebView(form).CoreWebView2.PostWebMessageFromPage("1");
+                Ui.Pump(() => shown.Count == 2);
+                Assert.Equal(new[] { "Foto Biomarker", "Foto Biomarker" }, dialogs);
+                Assert.Equal(new[] { new Size(8, 6), new Size(8, 6) }, shown);
 
-                Ui.WebView(form).CoreWebView2.PostWebMessageFromPage("\"1\"");
+                Ui.WebView(form).CoreWebView2.PostWebMessageFromPage("\"2\"");
                 Ui.Pump(() => _msgs.Count > 0);
                 Assert.Equal("info: No hay foto disponible.", _msgs.Single());
             });
