@@ -22,6 +22,9 @@ namespace Localizacion.Tests
             var list = Ui.Find<ListBox>(form, "ListUsers");
             list.SelectedIndex = -1;
             list.SelectedIndex = Array.IndexOf(Names(form), name);
+            // The selection draws the user's last position in the background: let it land first.
+            var settled = DateTime.Now.AddSeconds(1);
+            Ui.Pump(() => DateTime.Now > settled);
         }
 
         [Fact]
