@@ -72,11 +72,11 @@ namespace Localizacion.Tests
 
         public static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
 
-        public static WebView2 WebView(Form form) => Find<Panel>(form, "panelMap").Controls.OfType<WebView2>().Single();
+        /// <summary>The WebView2 stand-in, or null until Form1 has made it.</summary>
+        public static WebView2 WebView(Form form) => Find<Panel>(form, "panelMap").Controls.OfType<WebView2>().SingleOrDefault();
 
         /// <summary>The HTML the WebView2 stand-in shows.</summary>
-        public static string Page(Form form) =>
-            Find<Panel>(form, "panelMap").Controls.OfType<WebView2>().SingleOrDefault()?.Controls[0].Text.Replace("\r\n", "\n") ?? "";
+        public static string Page(Form form) => WebView(form)?.Controls[0].Text.Replace("\r\n", "\n") ?? "";
 
         public static string WaitPage(Form form, Func<string, bool> until)
         {
@@ -131,8 +131,7 @@ namespace Localizacion.Tests
 
         public static void Exec(string sql, params object[] values)
         {
-            using var conn = new OdbcConnection("FileDSN=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Localizacion.dsn"));
-            conn.Open();
+            using var conn = Connect();
             using var cmd = new OdbcCommand(sql, conn);
             foreach (var value in values) cmd.Parameters.AddWithValue("p", value ?? DBNull.Value);
             cmd.ExecuteNonQuery();
@@ -140,10 +139,16 @@ namespace Localizacion.Tests
 
         public static object Scalar(string sql)
         {
-            using var conn = new OdbcConnection("FileDSN=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Localizacion.dsn"));
-            conn.Open();
+            using var conn = Connect();
             using var cmd = new OdbcCommand(sql, conn);
             return cmd.ExecuteScalar();
+        }
+
+        private static OdbcConnection Connect()
+        {
+            var conn = new OdbcConnection("FileDSN=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Localizacion.dsn"));
+            conn.Open();
+            return conn;
         }
 
         public static void Point(int user, string emp, DateTime day, string hora, string lat, string lon, int? origen) =>
