@@ -410,7 +410,7 @@ namespace Localizacion
             }
             try
             {
-                _webview?.CoreWebView2.NavigateToString(html);
+                _webview?.CoreWebView2?.NavigateToString(html);
             }
             catch (ArgumentException ex)
             {
