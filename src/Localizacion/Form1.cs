@@ -654,7 +654,6 @@ namespace Localizacion
             checkbio.TabIndex = 13;
             checkbio.Text = " Mostrar marcas";
             checkbio.UseVisualStyleBackColor = true;
-            checkbio.CheckedChanged += checkbio_CheckedChanged;
             // 
             // button1
             // 
