@@ -460,10 +460,10 @@ namespace Localizacion
                 string args = string.Join(" ", Environment.GetCommandLineArgs().Skip(1));
                 File.WriteAllText(Path.Combine(tempDir, "params.txt"), args);
 
-                var updaterPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Updater", "updater.bat");
+                var updaterPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Updater", "updater.ps1");
                 if (!File.Exists(updaterPath))
                 {
-                    MessageBox.Show("No se encontró updater.bat en la carpeta 'Updater'.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("No se encontró updater.ps1 en la carpeta 'Updater'.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
@@ -479,7 +479,7 @@ namespace Localizacion
                 psi.ArgumentList.Add("-ExecutionPolicy");
                 psi.ArgumentList.Add("Bypass");
                 psi.ArgumentList.Add("-File");
-                psi.ArgumentList.Add(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Updater", "updater.ps1"));
+                psi.ArgumentList.Add(updaterPath);
                 psi.ArgumentList.Add("-ZipFile"); psi.ArgumentList.Add(zipPath);
                 psi.ArgumentList.Add("-TargetDir"); psi.ArgumentList.Add(AppDomain.CurrentDomain.BaseDirectory);
                 psi.ArgumentList.Add("-ExeFile"); psi.ArgumentList.Add(Application.ExecutablePath);
