@@ -485,8 +485,9 @@ namespace Localizacion
                 psi.ArgumentList.Add("-ExeFile"); psi.ArgumentList.Add(Application.ExecutablePath);
 
                 using var proc = Process.Start(psi);
+                var errorRead = proc.StandardError.ReadToEndAsync();
                 string output = await proc.StandardOutput.ReadToEndAsync();
-                string error = await proc.StandardError.ReadToEndAsync();
+                string error = await errorRead;
                 proc.WaitForExit();
 
                 if (!string.IsNullOrWhiteSpace(output) && output.Contains("Ya tenés la última versión"))
