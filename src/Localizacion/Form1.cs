@@ -204,7 +204,7 @@ namespace Localizacion
             Image img;
             try
             {
-                using var ms = new MemoryStream(data);
+                var ms = new MemoryStream(data);
                 img = Image.FromStream(ms);
             }
             catch
@@ -213,7 +213,7 @@ namespace Localizacion
                 return;
             }
 
-            var viewer = new Form
+            using var viewer = new Form
             {
                 Text = "Foto Biomarker",
                 ClientSize = new Size(800, 600),
@@ -230,6 +230,7 @@ namespace Localizacion
             };
             viewer.Controls.Add(pic);
             viewer.ShowDialog(this);
+            img.Dispose();
         }
 
         private void ConfigureDataBindings()
