@@ -56,7 +56,7 @@ namespace Localizacion.Tests
                 {
                     var form = Ui.Open("T1", 2, new RecordedMessages());
                     var boxes = Ui.OnDialogs(form);
-                    var button = Ui.Find<Button>(form, "button1");
+                    var button = Ui.Find<Button>(form, "btnActualizar");
 
                     button.PerformClick();
                     Ui.Pump(() => boxes.Count == 1, 120);

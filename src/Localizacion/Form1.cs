@@ -34,7 +34,7 @@ namespace Localizacion
         private DateTimePicker horaDesde;
         private CheckBox checkVerTodo;
         private CheckBox checkbio;
-        private Button button1;
+        private Button btnActualizar;
         private Button btnConfig;
         private Button btnHistorial;
 
@@ -537,7 +537,7 @@ namespace Localizacion
             horaDesde = new DateTimePicker();
             checkVerTodo = new CheckBox();
             checkbio = new CheckBox();
-            button1 = new Button();
+            btnActualizar = new Button();
             btnConfig = new Button();
             btnHistorial = new Button();
             SuspendLayout();
@@ -657,17 +657,17 @@ namespace Localizacion
             checkbio.Text = " Mostrar marcas";
             checkbio.UseVisualStyleBackColor = true;
             // 
-            // button1
+            // btnActualizar
             // 
-            button1.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            button1.BackgroundImage = Localizzacion.Properties.Resources.download;
-            button1.Location = new Point(1236, 5);
-            button1.Name = "button1";
-            button1.Size = new Size(32, 32);
-            button1.TabIndex = 14;
-            button1.Tag = "";
-            button1.UseVisualStyleBackColor = true;
-            button1.Click += btnActualizar_Click;
+            btnActualizar.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            btnActualizar.BackgroundImage = Localizzacion.Properties.Resources.download;
+            btnActualizar.Location = new Point(1236, 5);
+            btnActualizar.Name = "btnActualizar";
+            btnActualizar.Size = new Size(32, 32);
+            btnActualizar.TabIndex = 14;
+            btnActualizar.Tag = "";
+            btnActualizar.UseVisualStyleBackColor = true;
+            btnActualizar.Click += btnActualizar_Click;
             // 
             // btnConfig
             // 
@@ -696,7 +696,7 @@ namespace Localizacion
             ClientSize = new Size(1280, 649);
             Controls.Add(btnHistorial);
             Controls.Add(btnConfig);
-            Controls.Add(button1);
+            Controls.Add(btnActualizar);
             Controls.Add(checkbio);
             Controls.Add(checkVerTodo);
             Controls.Add(horaDesde);
