@@ -319,7 +319,7 @@ namespace Localizacion
                 return;
             }
 
-            var pts2 = await Task.Run(() =>
+            var routePoints = await Task.Run(() =>
                 _repo.FetchRoute(
                     user.Id,
                     fecha,
@@ -328,14 +328,14 @@ namespace Localizacion
                     _cts.Token),
                 _cts.Token);
 
-            if (pts2 == null || !pts2.Any())
+            if (routePoints == null || !routePoints.Any())
             {
                 _msg.ShowInfo("No hay registros de recorrido en ese rango.", "Resultado");
                 NavigateHtml(_mapService.GetEmptyMap(apiKey));
             }
             else
             {
-                NavigateHtml(_mapService.BuildRouteMap(pts2, apiKey));
+                NavigateHtml(_mapService.BuildRouteMap(routePoints, apiKey));
             }
         }
 
